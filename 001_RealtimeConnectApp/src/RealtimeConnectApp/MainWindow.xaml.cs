@@ -290,6 +290,7 @@ namespace RealtimeConnectDemoApp
         private void setPropertyLineText(string lineText)
         {
             this.lnText = lineText;
+            Dispatcher.Invoke(() => WriteData(lineText));
         }
 
         private void WriteData(string text)
@@ -368,7 +369,7 @@ namespace RealtimeConnectDemoApp
                             setLine(xData.linenum);
 
                             page = xData.pagenum;
-                            string tempBuffer = System.Text.Encoding.UTF8.GetBytes(xData.buffer).ToString();
+                            string tempBuffer = xData.buffer;
                             setBuffer(tempBuffer);
                             removeLines();
                             setLnPage(xData.pagenum);
@@ -694,7 +695,7 @@ namespace RealtimeConnectDemoApp
             {
                 docData.Add(new DocumentData
                 {
-                    buffer = System.Text.Encoding.UTF8.GetBytes(buffer).ToString(),
+                    buffer = buffer,
                     timestamp = timestamp,
                     pagenum = pageNo,
                     linenum = lineNo,
@@ -713,7 +714,7 @@ namespace RealtimeConnectDemoApp
                 {
                     rplData.Add(new DocumentData
                     {
-                        buffer = System.Text.Encoding.UTF8.GetBytes(buffer).ToString(),
+                        buffer = buffer,
                         timestamp = timestamp,
                         pagenum = pageNo,
                         linenum = lineNo,

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace RealtimeConnectDemoApp
+{
+    public partial class App : Application
+    {
+    }
+}
