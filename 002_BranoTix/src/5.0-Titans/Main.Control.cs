@@ -313,6 +313,7 @@ namespace BranoTix
             if (isLocalSession)
             {
                 LocalRealtime localRealtime = null;
+                if (lineId == "") lineId = _lineId.ToString();
                 if (_transcriptionProtocol == "Bridge" || _transcriptionProtocol == "BridgeAlternate")
                 {
                     if (replaceButAddForLocal)

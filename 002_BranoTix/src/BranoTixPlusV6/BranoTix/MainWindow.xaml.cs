@@ -102,7 +102,7 @@ namespace BranoTix
                     int pno = Convert.ToInt32(QuavaRioUILine[i].pageNo);
                     int lno = Convert.ToInt32(QuavaRioUILine[i].lineNo);
 
-                    if (pno == 25)
+                    if (lno == 25)
                     {
                         QuavaRioUILine[i].lineNo = GetLineNumber(1);
                         QuavaRioUILine[i].pageNo = GetPageNumber(pno + 1);

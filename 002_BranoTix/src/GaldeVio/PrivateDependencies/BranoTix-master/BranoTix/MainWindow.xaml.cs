@@ -743,7 +743,7 @@ namespace BranoTix
                                                         SetLiveStreamLine(replaceBufferList[x].TimeStamp,
                                                             replaceBufferList[x].LineText);
                                                         Thread.Sleep(5000);
-                                                        SendToSocket(socketData, notifyClient: true);
+                                                        SendToSocket(socketData, replaceButAddForLocal: true);
                                                         startIndex += 1;
                                                         isReplaceCompleted = true;
                                                         if (_isNewLineWithSameTimestamp)
@@ -789,7 +789,7 @@ namespace BranoTix
                                                     SetLiveStreamLine(replaceBufferList[x].TimeStamp,
                                                         replaceBufferList[x].LineText);
                                                     Thread.Sleep(5000);
-                                                    SendToSocket(socketData, notifyClient: true);
+                                                    SendToSocket(socketData, replaceButAddForLocal: true);
                                                     isReplaceCompleted = true;
                                                     if (_isNewLineWithSameTimestamp)
                                                         _isNewLineWithSameTimestamp = false;
