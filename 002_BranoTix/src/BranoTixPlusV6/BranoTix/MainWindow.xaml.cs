@@ -223,7 +223,7 @@ namespace BranoTix
                 if (NetworkInterface.GetIsNetworkAvailable())
                 {
                     Ping myPing = new Ping();
-                    String host = "8.8.8.8";
+                    String host = GetUrl("PingHost");
                     var reply = myPing.Send(host, 2000);
                     if (reply.Status == IPStatus.Success)
                         isNetConnection = true;
