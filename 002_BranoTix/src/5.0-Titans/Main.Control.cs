@@ -313,7 +313,6 @@ namespace BranoTix
             if (isLocalSession)
             {
                 LocalRealtime localRealtime = null;
-                if (lineId == "") lineId = _lineId.ToString();
                 if (_transcriptionProtocol == "Bridge" || _transcriptionProtocol == "BridgeAlternate")
                 {
                     if (replaceButAddForLocal)
@@ -324,7 +323,7 @@ namespace BranoTix
                     {
                         action = "bridgeData",
                         stream = stream,
-                        lineId = Convert.ToInt32(lineId),
+                        lineId = Convert.ToInt32(lineId == "" ? _lineId.ToString() : lineId),
                         isNewLine = replaceButAddForLocal ? replaceButAddForLocal : isNewLine
                     };
                 }
@@ -334,7 +333,7 @@ namespace BranoTix
                     {
                         action = "caseViewData",
                         stream = stream,
-                        lineId = Convert.ToInt32(lineId),
+                        lineId = Convert.ToInt32(lineId == "" ? _lineId.ToString() : lineId),
                         isNewLine = isNewLine
                     };
                 }

@@ -27,6 +27,8 @@ namespace BranoTix
         /// </summary>
         private void SendUpdatedObject(object obj)
         {
+            if (allSockets.Count == 0) return;
+
             var jsonString = objJavaScriptSerializer.Serialize(obj);
             allSockets.ToList().ForEach(s => s.Send(jsonString));
         }
