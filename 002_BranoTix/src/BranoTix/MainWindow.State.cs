@@ -40,7 +40,7 @@ namespace BranoTix
         /// <summary>
         /// Symbols rendered beside the characters isAlphabet accepts
         /// </summary>
-        private static readonly char[] symbolsToRender = { '%', '+', '=', '<', '>', '[', ']', '|', '\\', '\u2019' };
+        private static readonly char[] symbolsToRender = { '%', '=', '<', '>', '[', ']', '|', '\\', '\u2019' };
 
         /// <summary>
         /// CaseView bytes that start a new line set (162(&lt;), 126) and that end a line alone (13 CR)
