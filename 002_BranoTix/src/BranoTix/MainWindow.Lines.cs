@@ -26,7 +26,8 @@ namespace BranoTix
 
         /// <summary>
         /// Index of the line with the timestamp, -1 when no line has it. A replace starts at the first line
-        /// of its start timestamp; it ends, and the writer goes on after it, at the last line of a timestamp.
+        /// of its start timestamp; the writer goes on after it at the last line of a timestamp; a replace
+        /// ends just after the last line of its end timestamp (an exclusive bound).
         /// </summary>
         private int GetReplacementIndex(string timestamp, bool isStartLine, bool isFirstLine)
         {
@@ -36,7 +37,8 @@ namespace BranoTix
             if (isStartLine && isFirstLine)
                 return lineBufferList.FindIndex(x => x.TimeStamp == timestamp);
 
-            return lineBufferList.FindLastIndex(x => x.TimeStamp == timestamp);
+            int lastIndex = lineBufferList.FindLastIndex(x => x.TimeStamp == timestamp);
+            return isStartLine || lastIndex == -1 ? lastIndex : lastIndex + 1;
         }
 
         /// <summary>
@@ -85,10 +87,14 @@ namespace BranoTix
         #region Viewers' copy of the lines
 
         /// <summary>
-        /// The live line updated, or added when a new timestamp (or a new line with the same timestamp) starts.
+        /// The live line updated, or added when a new timestamp (or a new line with the same timestamp) starts;
+        /// left alone while a refresh is being collected (it is applied at E).
         /// </summary>
         private void SetLiveStreamLine(string timestamp, string text)
         {
+            if (_startLineReplace)
+                return;
+
             var lastLine = QuavaRioUILine.LastOrDefault();
 
             if (lastLine != null && lastLine.timestamp == timestamp && !_isNewLineWithSameTimestamp)

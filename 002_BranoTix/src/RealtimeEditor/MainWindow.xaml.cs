@@ -620,7 +620,7 @@ namespace BranoTix
 
                                         if (startIndex != -1 && endIndex != -1)
                                         {
-                                            if (_replaceStartTimestamp != string.Empty && _replacedEndTimestamp != string.Empty)
+                                            if (_replaceStartTimestamp != string.Empty && _replaceEndTimestamp != string.Empty)
                                             {
                                                 int lineCountAfterReplace = endIndex - startIndex;
                                                 if (replaceBufferList.Count < lineCountAfterReplace)
@@ -666,7 +666,7 @@ namespace BranoTix
 
                                                 if (startIndex != -1 && endIndex != -1)
                                                 {
-                                                    if (_replaceStartTimestamp != string.Empty && _replacedEndTimestamp != string.Empty)
+                                                    if (_replaceStartTimestamp != string.Empty && _replaceEndTimestamp != string.Empty)
                                                     {
                                                         int lineCountAfterReplace = endIndex - startIndex;
                                                         if (replaceBufferList.Count < lineCountAfterReplace)
@@ -1875,7 +1875,7 @@ namespace BranoTix
 
                                         if (startIndex != -1 && endIndex != -1)
                                         {
-                                            if (_replaceStartTimestamp != string.Empty && _replacedEndTimestamp != string.Empty)
+                                            if (_replaceStartTimestamp != string.Empty && _replaceEndTimestamp != string.Empty)
                                             {
                                                 int lineCountAfterReplace = endIndex - startIndex;
                                                 if (replaceBufferList.Count < lineCountAfterReplace)
@@ -1924,7 +1924,7 @@ namespace BranoTix
 
                                                 if (startIndex != -1 && endIndex != -1)
                                                 {
-                                                    if (_replaceStartTimestamp != string.Empty && _replacedEndTimestamp != string.Empty)
+                                                    if (_replaceStartTimestamp != string.Empty && _replaceEndTimestamp != string.Empty)
                                                     {
                                                         int lineCountAfterReplace = endIndex - startIndex;
                                                         if (replaceBufferList.Count < lineCountAfterReplace)

@@ -514,7 +514,7 @@ namespace BranoTix
                                                 if (startIndex != -1 && endIndex != -1)
                                                 {
                                                     if (_replaceStartTimestamp != string.Empty &&
-                                                        _replacedEndTimestamp != string.Empty)
+                                                        _replaceEndTimestamp != string.Empty)
                                                     {
                                                         var lines = endIndex - startIndex;
                                                         if (replaceBufferList.Count < lines)
