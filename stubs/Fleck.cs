@@ -1,6 +1,7 @@
 // Stand-in for the Fleck websocket server package, which no registry here serves.
 // Only the members BranoTix calls, built on websocket-sharp's server so that a browser really connects.
 using System;
+using System.Threading.Tasks;
 using WebSocketSharp;
 using WebSocketSharp.Server;
 
@@ -87,10 +88,11 @@ namespace Fleck
                     Send(message);
             }
 
+            // As Fleck does, Close() returns first and OnClose follows on another thread.
             public void CloseSocket()
             {
                 if (State == WebSocketState.Open)
-                    Context.WebSocket.Close();
+                    Task.Run(() => Context.WebSocket.Close());
             }
 
             protected override void OnOpen()

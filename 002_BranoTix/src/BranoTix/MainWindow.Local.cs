@@ -127,7 +127,7 @@ namespace BranoTix
         /// </summary>
         private void GenerateLocalUIBridgeData(RtdLocalVariables objRtd)
         {
-            if (objRtd.LineBufferList == null)
+            if (objRtd.LineData == null)
             {
                 //saved empty by clear steno
                 ResetVariables();

@@ -414,7 +414,7 @@ namespace BranoTix
                     {
                         _connectionAttemptCount += 1;
 
-                        if (_connectedToEltima)
+                        if (_connectedToEltima || EltimaService.ConnectToLocalService())
                         {
                             if (!_connectedToEltima)
                             {
