@@ -114,8 +114,6 @@ const graphqlServer = http.createServer((request, response) => {
         } catch (error) {
             result = { errors: [{ message: error.message }] };
         }
-        const field = result.data ? Object.keys(result.data).join(', ') : 'no data';
-        console.log(`graphql ${field}${result.errors ? ' errors: ' + result.errors.map(e => e.message).join('; ') : ''}`);
         response.writeHead(200, { 'Content-Type': 'application/json' });
         response.end(JSON.stringify(result));
     });
