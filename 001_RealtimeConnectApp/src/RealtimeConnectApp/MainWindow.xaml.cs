@@ -92,6 +92,7 @@ namespace RealtimeConnectDemoApp
                 catch (Exception ex)
                 {
                     Console.WriteLine(ex);
+                    _serialPort = null;
                 }
 
                 if (_serialPort != null && _serialPort.IsOpen)
@@ -481,8 +482,8 @@ namespace RealtimeConnectDemoApp
                     backspace = n.ToString();
                     bkspvalue = Convert.ToInt32(backspace) << 8;
                     pgeval = bkspvalue + Convert.ToInt32(pge);
-                    commandFound = (cmdBuff.IndexOf("P") > 0);
-                    if ((cmdBuff.Count < 0) | commandFound)
+                    commandFound = (cmdBuff.IndexOf("P") > -1);
+                    if ((cmdBuff.Count < 1) | commandFound)
                     {
                         storeLine();
                     }
@@ -501,8 +502,8 @@ namespace RealtimeConnectDemoApp
 
                 case "N":
                     pgeval = Convert.ToInt32(skipBuf[0]);
-                    commandFound = (cmdBuff.IndexOf("N") > 0);
-                    if ((cmdBuff.Count < 0) | commandFound)
+                    commandFound = (cmdBuff.IndexOf("N") > -1);
+                    if ((cmdBuff.Count < 1) | commandFound)
                     {
                         storeLine();
                     }
@@ -517,8 +518,8 @@ namespace RealtimeConnectDemoApp
 
                     break;
                 case "F":
-                    commandFound = (cmdBuff.IndexOf("F") > 0);
-                    if ((cmdBuff.Count < 0) | commandFound)
+                    commandFound = (cmdBuff.IndexOf("F") > -1);
+                    if ((cmdBuff.Count < 1) | commandFound)
                     {
                         storeLine();
                     }
@@ -702,6 +703,7 @@ namespace RealtimeConnectDemoApp
                     xtime = xTime
                 }
                 );
+                buffer = "";
                 setPropertyLineText("");
             }
             else
@@ -722,6 +724,7 @@ namespace RealtimeConnectDemoApp
                     }
                     );
                 }
+                buffer = "";
                 lineCount++;
                 cmdBuff.Clear();
             }
