@@ -96,6 +96,7 @@ namespace BranoTix
                     {
                         if ((_clientSocketConnected || isLocalSession) && _incommingData.Length > 0)
                         {
+                            bytesArray = _incommingData.ToString().Select(c => (byte)c).Concat(bytesArray).ToArray();
                             _incommingData.Append(indata);
                             indata = _incommingData.ToString();
                             _incommingData.Clear();
@@ -126,6 +127,7 @@ namespace BranoTix
                         {
                             if (_transcriptionProtocol == "Bridge" || _transcriptionProtocol == "BridgeAlternate")
                                 System.Threading.Thread.Sleep(5000);
+                            bytesArray = tempData.ToString().Select(c => (byte)c).Concat(bytesArray).ToArray();
                             tempData.Append(indata);
                             indata = tempData.ToString();
                             tempData.Clear();
