@@ -151,7 +151,7 @@ namespace BranoTix
             _considerNewLine = isNewLine;
             string tmpString = string.Empty;
             string tmpStringSend = string.Empty;
-            foreach (char c in dataToSend)
+            foreach (char c in string.Concat(tmp))
             {
                 tmpString += c;
 

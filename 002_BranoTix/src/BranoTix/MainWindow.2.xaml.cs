@@ -110,10 +110,17 @@ namespace BranoTix
 
                     if (_clientSocketConnected)
                     {
-                        var queryResponse = await graphql.GetAsync(requestQuery);
+                        try
+                        {
+                            var queryResponse = await graphql.GetAsync(requestQuery);
 
-                        if (queryResponse != null && !queryResponse.Data.meetingStatusById.ToString().Equals(string.Empty))
-                            CurrentSessionList(queryResponse.Data.meetingStatusById.userInfo.ToString());
+                            if (queryResponse != null && !queryResponse.Data.meetingStatusById.ToString().Equals(string.Empty))
+                                CurrentSessionList(queryResponse.Data.meetingStatusById.userInfo.ToString());
+                        }
+                        catch (Exception ex)
+                        {
+                            log.Info("Error occurred in meetingStatusById API request : " + ex.Message);
+                        }
                     }
                     else
                     {

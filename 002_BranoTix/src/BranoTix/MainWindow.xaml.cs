@@ -164,6 +164,7 @@ namespace BranoTix
                 this.Dispatcher.Invoke(() =>
                 {
                     richTextBox.Document.Blocks.Add(new Paragraph(new Run("Status: Error validating key")));
+                    StreamManagerKey.IsReadOnly = false;
                     Submit.IsEnabled = true;
                     richTextBox.ScrollToEnd();
                 });

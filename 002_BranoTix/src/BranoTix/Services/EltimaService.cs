@@ -51,7 +51,7 @@ namespace BranoTix.Services
         public static bool ConnectToService(ref object bundleToDelete)
         {
 
-            var result = DeleteBundle(ref bundleToDelete);
+            var result = ConnectToLocalService();
             return result;
         }
 
