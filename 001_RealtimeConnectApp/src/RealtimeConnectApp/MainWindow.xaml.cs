@@ -364,6 +364,7 @@ namespace RealtimeConnectDemoApp
                         else if (docData.Count > 0)
                         {
                             DocumentData xData = docData[docData.Count - 1];
+                            docData.RemoveAt(docData.Count - 1);
 
                             setTimeStamp(xData.timestamp);
                             setPage(xData.pagenum);
