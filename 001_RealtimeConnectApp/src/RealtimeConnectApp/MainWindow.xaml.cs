@@ -118,11 +118,10 @@ namespace RealtimeConnectDemoApp
         {
             SerialPort serialPort = (SerialPort)sender;
             int len = serialPort.BytesToRead;
-            int q = len - 1;
             int bytesRead;
             int offset = 0;
             int remaining = len;
-            byte[] data = new byte[q + 1];
+            byte[] data = new byte[len];
             try
             {
                 do
@@ -317,7 +316,7 @@ namespace RealtimeConnectDemoApp
         private int calcSkip(string currentChar)
         {
             int rtn = 0;
-            if (currentChar.ToString() == "255")
+            if (currentChar == "255")
             {
                 currentChar = " ";
             }

@@ -140,12 +140,7 @@ namespace BranoTix
                         return true;
                     else
                     {
-                        var result = GetIsDifferentData(lineIndex, index);
-
-                        if (result)
-                            return true;
-                        else
-                            return false;
+                        return GetIsDifferentData(lineIndex, index);
                     }
                 }
                 else
@@ -346,7 +341,7 @@ namespace BranoTix
                 {
                     if (str == "COM40")
                     {
-                        string[] bNames = GetBundles();
+                        GetBundles();
                         Thread.Sleep(2000);
                     }
 
@@ -627,8 +622,6 @@ namespace BranoTix
         /// </summary>
         private void IsValidGuestKey()
         {
-            string sKey = this.StreamManagerKey.Text;
-
             if (StreamManagerKey.Text != "" && StreamManagerKey.Text != "Enter remote stream key" && StreamManagerKey.Text.Length >= 12)
                 Submit.IsEnabled = true;
             if (StreamManagerKey.Text == "" || StreamManagerKey.Text.Length < 12)

@@ -23,8 +23,7 @@ namespace BranoTix
         private void CalculateTotalBytes(string line)
         {
             _totalBytes = _totalBytes + line.Length;
-            var ineRecieve = ((double)_totalBytes) / 1024;/*  Kb */
-            _receivedKb = Math.Ceiling(ineRecieve).ToString();
+            _receivedKb = Math.Ceiling(((double)_totalBytes) / 1024).ToString();/*  Kb */
             Dispatcher.Invoke(new Action(() =>
             {
                 ReceivedInPutOutPutData.Content = _totalBytes.ToString() + " bytes";
@@ -89,7 +88,7 @@ namespace BranoTix
                     lineId = _lineId.ToString()
                 });
                 SendDbCalls(new { eventType = "push", serviceName = _meetId, text = _lineData.ToString() });
-                string cvTxt = $"{isNewLine}-{_previousTimestamp}-{false}-{false}-{_meetId}-{_lineData.ToString().ToString()}";
+                string cvTxt = $"{isNewLine}-{_previousTimestamp}-{false}-{false}-{_meetId}-{_lineData.ToString()}";
                 SendToSocket(cvTxt, _lineId.ToString(), isNewLine: false);
                 isNewLine = false;
             }
@@ -190,8 +189,7 @@ namespace BranoTix
         private bool BuildBundle()
         {
             _comIn = _serviceName + _InputPort;
-            var ComPort2 = _InputPort + 1;
-            _comOut = _serviceName + ComPort2;
+            _comOut = _serviceName + (_InputPort + 1);
 
             log.Info("Creating bundle " + _comIn + " and " + _comOut);
 
@@ -205,7 +203,7 @@ namespace BranoTix
                 i++;
             }
 
-            return i > 0 ? true : false;
+            return i > 0;
         }
         private void AddPortSetting(string portname, StructAndEnum.PortSide psd)
         {

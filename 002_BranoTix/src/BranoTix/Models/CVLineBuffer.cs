@@ -10,8 +10,6 @@ namespace BranoTix.Models
         }
         public CVLineBuffer GetCVLineBuffer(CVLineBuffer currentLineObj)
         {
-            CVLineBuffer objCVLine = new CVLineBuffer();
-            objCVLine = currentLineObj;
             return currentLineObj;
         }
     }

@@ -23,8 +23,6 @@ namespace BranoTix.Models
         }
         public LineBuffer GetLineBuffer(LineBuffer CurrentLineObj)
         {
-            LineBuffer objLineBuffer = new LineBuffer();
-            objLineBuffer = CurrentLineObj;          
             return CurrentLineObj;
         }
 

@@ -51,8 +51,7 @@ namespace BranoTix.Services
         public static bool ConnectToService(ref object bundleToDelete)
         {
 
-            var result = ConnectToLocalService();
-            return result;
+            return ConnectToLocalService();
         }
 
         public static bool ServiceExists(string serviceName)
