@@ -461,8 +461,8 @@ namespace RealtimeConnectDemoApp
             string pge = "";
             int pgeval;
             bool commandFound = false;
-            string backspace = "";
-            int bkspvalue;
+            string pageHighByte = "";
+            int pageHighValue;
             string timestring;
             int leftBracketCount;
             int x;
@@ -479,9 +479,9 @@ namespace RealtimeConnectDemoApp
                     pge = n.ToString();
 
                     n = Convert.ToInt32(skipBuf[1]);
-                    backspace = n.ToString();
-                    bkspvalue = Convert.ToInt32(backspace) << 8;
-                    pgeval = bkspvalue + Convert.ToInt32(pge);
+                    pageHighByte = n.ToString();
+                    pageHighValue = Convert.ToInt32(pageHighByte) << 8;
+                    pgeval = pageHighValue + Convert.ToInt32(pge);
                     commandFound = (cmdBuff.IndexOf("P") > -1);
                     if ((cmdBuff.Count < 1) | commandFound)
                     {

@@ -362,9 +362,9 @@ namespace BranoTix
 
                         SaveAccountInfo();
 
-                        sslServer = new WebSocketServer($"ws://{ipAddress}:7890", true);
+                        localServer = new WebSocketServer($"ws://{ipAddress}:7890", true);
 
-                        sslServer.Start(socket =>
+                        localServer.Start(socket =>
                         {
                             socket.OnOpen = () =>
                             {
@@ -425,7 +425,7 @@ namespace BranoTix
                             allSockets.ForEach(s => s.Close());
                         }
 
-                        sslServer.Dispose();
+                        localServer.Dispose();
 
                         richTBox.Document.Blocks.Add(new System.Windows.Documents.Paragraph(new Run("Local Stopped...")));
 

@@ -1513,7 +1513,7 @@ namespace BranoTix
                                         _isDeleteCaseViewLine = false;
                                     }
 
-                                    IsIgnoreChar(line[i]);
+                                    SetIgnoreCharFlag(line[i]);
                                     if (!_ignoreCharFlag && !isCVNewLineCharIdentify)
                                     {
                                         if (cvNewLineRecCnt == 0 && !isAlphabet(line[i]))
@@ -1547,7 +1547,7 @@ namespace BranoTix
                                 }
                                 else
                                 {
-                                    IsIgnoreChar(line[i]);
+                                    SetIgnoreCharFlag(line[i]);
                                     if (line[i] != 65533)
                                     {
                                         if (isAlphabet(line[i]) && startRecording) _lineData.Append(line[i].ToString());

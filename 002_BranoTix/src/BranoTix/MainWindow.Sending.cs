@@ -112,7 +112,7 @@ namespace BranoTix
             }
         }
 
-        private void IsIgnoreChar(char ignoreChar)
+        private void SetIgnoreCharFlag(char ignoreChar)
         {
             if (_ignoreCharCount > 0)
             {

@@ -2927,7 +2927,7 @@ namespace BranoTix
                                                 _isDeleteCaseViewLine = false;
                                             }
 
-                                            IsIgnoreChar(indata[i]);
+                                            SetIgnoreCharFlag(indata[i]);
                                             if (!_ignoreCharFlag && !isCVNewLineCharIdentify)
                                             {
                                                 //if First character is not alphabet skip that
@@ -2960,7 +2960,7 @@ namespace BranoTix
                                         }
                                         else
                                         {
-                                            IsIgnoreChar(indata[i]);
+                                            SetIgnoreCharFlag(indata[i]);
                                             if (!(indata[i] == '\uFFFD'))
                                             {
                                                 if (isAlphabet(indata[i]))

@@ -95,7 +95,7 @@ namespace BranoTix
         private string ipAddress = string.Empty;
         private string windowsName = string.Empty;
         private string exportCode = string.Empty;
-        private WebSocketServer sslServer;
+        private WebSocketServer localServer;
         private List<IWebSocketConnection> allSockets = new List<IWebSocketConnection>();
         private JavaScriptSerializer objJavaScriptSerializer = new JavaScriptSerializer();
         private string Password = string.Empty;

@@ -216,7 +216,7 @@ namespace BranoTix
                 {
                     SessionId = LocalSessionId
                 });
-                if (isLocalSession && sslServer != null)
+                if (isLocalSession && localServer != null)
                 {
                     var localEventRealtimeLine = new LocalRealtime()
                     {
