@@ -311,6 +311,7 @@ namespace RealtimeConnectDemoApp
         private void setXTime(int time)
         {
             xTimestamp = time;
+            xTime = time.ToString();
         }
 
         private int calcSkip(string currentChar)
@@ -593,7 +594,7 @@ namespace RealtimeConnectDemoApp
                     }
                     if (getPropertyLineTime() != getTimestamp())
                     {
-                        setTimeStamp(getTimestamp());
+                        setPropertyLineTime(getTimestamp());
                     }
                     refBuf = 0;
                     break;
