@@ -356,20 +356,18 @@ namespace BranoTix
                             }
                             yetToSend.Clear();
                         }
+
+                        if (stream.Contains("TO*E KEPBS"))
+                        {
+                            stream = stream.Replace("TO*E KEPBS", "tokens");
+                        }
+                        if (_transcriptionProtocol == "Bridge" || _transcriptionProtocol == "BridgeAlternate")
+                        {
+                            socket.Emit("data", stream, lineId, isNewLine);
+                        }
                         else
                         {
-                            if (stream.Contains("TO*E KEPBS"))
-                            {
-                                stream = stream.Replace("TO*E KEPBS", "tokens");
-                            }
-                            if (_transcriptionProtocol == "Bridge" || _transcriptionProtocol == "BridgeAlternate")
-                            {
-                                socket.Emit("data", stream, lineId, isNewLine);
-                            }
-                            else
-                            {
-                                socket.Emit("cvdata", stream, lineId);
-                            }
+                            socket.Emit("cvdata", stream, lineId);
                         }
                     }
 
