@@ -60,7 +60,7 @@ namespace BranoTix
 
             //insert line into specific line index
             var item = new LineBuffer();
-            item.SetLineBuffer(timestampId, lineText, replaceBufferList[0].PageNumber, replaceBufferList[0].LineNumber);
+            item.SetLineBuffer(timestampId, lineText, replaceBufferList[index].PageNumber, replaceBufferList[index].LineNumber);
             item.LineId = _lineId++;
             lineBufferList.Insert(insertIndex, item);
 

@@ -730,6 +730,7 @@ namespace BranoTix
                                                         {
                                                             log.Info("Error Occurred (1513) startIndex" + startIndex +
                                                                      "  lineBufferList.Count " + lineBufferList.Count);
+                                                            startIndex += 1;
                                                         }
                                                     }
                                                     else

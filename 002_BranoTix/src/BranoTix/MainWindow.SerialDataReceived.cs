@@ -877,6 +877,7 @@ namespace BranoTix
                                                         catch (Exception)
                                                         {
                                                             log.Info($"Error Occurred (1513) startIndex{startIndex}" + $"  lineBufferList.Count {lineBufferList.Count}");
+                                                            startIndex++;
                                                         }
                                                     }
                                                     else // add new line
@@ -1505,6 +1506,8 @@ namespace BranoTix
                                                         int findIndex = timestamps.IndexOf(timestamps.Where(x => x.Timestamp == lineBufferList[index].TimeStamp && x.IndexNo == lineBufferList[index].LineId).FirstOrDefault());
                                                         if (findIndex != -1)
                                                             timestamps.RemoveAt(findIndex);
+                                                        int removedLineId = lineBufferList[index].LineId;
+                                                        SendDbCalls(new { type = "delete", meetId = _meetId, lineId = removedLineId });
                                                         lineBufferList.RemoveAt(index);
                                                         lData.RemoveAt(index);
                                                     }
@@ -2115,6 +2118,7 @@ namespace BranoTix
                                                         catch (Exception)
                                                         {
                                                             log.Info($"Error Occurred (2792) startIndex{startIndex}" + $"  lineBufferList.Count {lineBufferList.Count}");
+                                                            startIndex++;
                                                         }
                                                     }
                                                     else // add new line
@@ -2372,7 +2376,7 @@ namespace BranoTix
                                                             }
                                                             else
                                                             {
-                                                                if (lineBufferList.Count - 1 > 0) lineBufferList[lineBufferList.Count - 1].TimeStamp = lineBuffer.TimeStamp;
+                                                                if (lineBufferList.Count > 0) lineBufferList[lineBufferList.Count - 1].TimeStamp = lineBuffer.TimeStamp;
                                                             }
 
 
