@@ -368,27 +368,40 @@ namespace BranoTix
                         {
                             socket.OnOpen = () =>
                             {
-                                allSockets.Add(socket);
+                                lock (allSockets)
+                                {
+                                    allSockets.Add(socket);
+                                }
                             };
 
                             socket.OnClose = () =>
                             {
-                                var index = allSockets.FindIndex(x => x.ConnectionInfo.Id == socket.ConnectionInfo.Id);
+                                int index;
+                                lock (allSockets)
+                                {
+                                    index = allSockets.FindIndex(x => x.ConnectionInfo.Id == socket.ConnectionInfo.Id);
+
+                                    if (index > -1)
+                                    {
+                                        socket.Close();
+
+                                        allSockets.RemoveAt(index);
+                                    }
+                                }
 
                                 if (index > -1)
                                 {
-                                    socket.Close();
-
-                                    allSockets.RemoveAt(index);
-
                                     this.Dispatcher.Invoke(new Action(() =>
                                     {
                                         _attendeeViewModel.AddRemoveLocalAttendees(null, socket.ConnectionInfo.Id.ToString());
-                                        var localUserIndex = localUsers.FindIndex(x => x.Id == socket.ConnectionInfo.Id.ToString());
-
-                                        if (localUserIndex > -1)
+                                        lock (localUsers)
                                         {
-                                            localUsers[localUserIndex].LeaveTime = DateTime.Now.ToString("yyyy-MM-dd hh:mm tt", System.Globalization.CultureInfo.InvariantCulture);
+                                            var localUserIndex = localUsers.FindIndex(x => x.Id == socket.ConnectionInfo.Id.ToString());
+
+                                            if (localUserIndex > -1)
+                                            {
+                                                localUsers[localUserIndex].LeaveTime = DateTime.Now.ToString("yyyy-MM-dd hh:mm tt", System.Globalization.CultureInfo.InvariantCulture);
+                                            }
                                         }
 
                                         lblLocalAttendees.Content = $"Local Attendees ({_attendeeViewModel.LocalAttendees.Count})";
@@ -422,7 +435,10 @@ namespace BranoTix
                     {
                         if (allSockets.Count > 0)
                         {
-                            allSockets.ForEach(s => s.Close());
+                            lock (allSockets)
+                            {
+                                allSockets.ForEach(s => s.Close());
+                            }
                         }
 
                         localServer.Dispose();
@@ -493,14 +509,17 @@ namespace BranoTix
                             Name = localRealtime.userName
                         };
 
-                        localUsers.Add(new LocalUser
+                        lock (localUsers)
                         {
-                            Id = socket.ConnectionInfo.Id.ToString(),
-                            Name = localRealtime.userName,
-                            ConnectTime = DateTime.Now.ToString("yyyy-MM-dd hh:mm tt", System.Globalization.CultureInfo.InvariantCulture),
-                            Device = localRealtime.deviceModel,
-                            Version = localRealtime.deviceOs,
-                        });
+                            localUsers.Add(new LocalUser
+                            {
+                                Id = socket.ConnectionInfo.Id.ToString(),
+                                Name = localRealtime.userName,
+                                ConnectTime = DateTime.Now.ToString("yyyy-MM-dd hh:mm tt", System.Globalization.CultureInfo.InvariantCulture),
+                                Device = localRealtime.deviceModel,
+                                Version = localRealtime.deviceOs,
+                            });
+                        }
 
                         this.Dispatcher.Invoke(new Action(() =>
                         {

@@ -30,7 +30,10 @@ namespace BranoTix
             if (allSockets.Count == 0) return;
 
             var jsonString = objJavaScriptSerializer.Serialize(obj);
-            allSockets.ToList().ForEach(s => s.Send(jsonString));
+            lock (allSockets)
+            {
+                allSockets.ToList().ForEach(s => s.Send(jsonString));
+            }
         }
 
         private void SendToLocalClients()

@@ -230,7 +230,10 @@ namespace BranoTix
                     var jsonString = objJavaScriptSerializer.Serialize(localEventRealtimeLine);
                     if (allSockets.Count > 0)
                     {
-                        allSockets.ForEach(s => s.Send(jsonString));
+                        lock (allSockets)
+                        {
+                            allSockets.ForEach(s => s.Send(jsonString));
+                        }
                     }
                 }
                 //clear steno
