@@ -14,7 +14,7 @@ namespace BranoTix
         {
             if (EltimaService.IsPairCreated)
             {
-                log.Info("Error Occurred App_DispatcherUnhandledException" + e.ToString());
+                log.Info("Error Occurred App_DispatcherUnhandledException" + e.Exception.ToString());
                 EltimaService.DeletePair(ref EltimaService.BundleToDelete);
             }
         }

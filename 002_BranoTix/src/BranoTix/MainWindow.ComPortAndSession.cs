@@ -217,13 +217,15 @@ namespace BranoTix
             {
                 if (NetworkInterface.GetIsNetworkAvailable())
                 {
-                    Ping myPing = new Ping();
-                    String host = GetUrl("PingHost");
-                    var reply = myPing.Send(host, 2000);
-                    if (reply.Status == IPStatus.Success)
-                        isNetConnection = true;
-                    else
-                        isNetConnection = false;
+                    using (Ping myPing = new Ping())
+                    {
+                        String host = GetUrl("PingHost");
+                        var reply = myPing.Send(host, 2000);
+                        if (reply.Status == IPStatus.Success)
+                            isNetConnection = true;
+                        else
+                            isNetConnection = false;
+                    }
                 }
                 else
                     isNetConnection = false;

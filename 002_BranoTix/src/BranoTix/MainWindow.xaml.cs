@@ -1,5 +1,6 @@
 using System;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -131,7 +132,7 @@ namespace BranoTix
                         if (socket == null)
                         {
                             log.Info("4422. Socket Null........");
-                            Thread.Sleep(2000);
+                            await Task.Delay(2000);
                             LoadSocket();
                         }
                         else

@@ -63,19 +63,21 @@ namespace BranoTix.Services
         public static bool StartService(string serviceName)
         {
             bool isServiceRunning = true;
-            ServiceController serviceController = new ServiceController();
-            serviceController.ServiceName = serviceName;
-
-            if (serviceController.Status != ServiceControllerStatus.Running)
+            using (ServiceController serviceController = new ServiceController())
             {
-                isServiceRunning = false;
-                serviceController.Start();
-                serviceController.WaitForStatus(ServiceControllerStatus.Running);
-                if (serviceController.Status == ServiceControllerStatus.Running)
+                serviceController.ServiceName = serviceName;
+
+                if (serviceController.Status != ServiceControllerStatus.Running)
                 {
-                    isServiceRunning = true;
+                    isServiceRunning = false;
+                    serviceController.Start();
+                    serviceController.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(30));
+                    if (serviceController.Status == ServiceControllerStatus.Running)
+                    {
+                        isServiceRunning = true;
+                    }
                 }
-            }             
+            }
             return isServiceRunning;
             
         }
