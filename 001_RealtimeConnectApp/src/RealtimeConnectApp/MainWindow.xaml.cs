@@ -203,8 +203,8 @@ namespace RealtimeConnectDemoApp
             {
                 if (previousTimestamp != timestamp)
                 {
+                    string str = previousTimestamp + "-" + currentLineData;
                     previousTimestamp = timestamp;
-                    string str = timestamp + "-" + currentLineData;
 
                     sendToSocket(str);
                  
